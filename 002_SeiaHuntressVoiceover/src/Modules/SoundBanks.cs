@@ -1,0 +1,36 @@
+using R2API;
+using RoR2;
+using System.IO;
+using UnityEngine;
+
+namespace SeiaHuntressVoiceover.Modules
+{
+    public static class SoundBanks
+    {
+        public static string SoundBankDirectory
+        {
+            get
+            {
+                return SeiaHuntressVoiceover.Modules.Files.assemblyDir;
+            }
+        }
+
+        private static bool initialized = false;
+
+        public static void Init()
+        {
+            // Guards against adding the same bank to R2API twice if Init is called again.
+            if (initialized) return;
+            initialized = true;
+
+            // Expects the bank file beside the plugin assembly. The whole file is read into memory
+            // and handed to R2API.
+            using (Stream stream = new FileStream(SoundBankDirectory + @"\SeiaHuntressVoiceoverSoundbank.bnk", FileMode.Open))
+            {
+                byte[] array2 = new byte[stream.Length];
+                stream.Read(array2, 0, array2.Length);
+                SoundAPI.SoundBanks.Add(array2);
+            }
+        }
+    }
+}
