@@ -25,7 +25,7 @@ namespace SeiaHuntressVoiceover.Modules
 
             // Expects the bank file beside the plugin assembly. The whole file is read into memory
             // and handed to R2API.
-            using (Stream stream = new FileStream(SoundBankDirectory + @"\SeiaHuntressVoiceoverSoundbank.bnk", FileMode.Open))
+            using (Stream stream = new FileStream(Path.Combine(SoundBankDirectory, "SeiaHuntressVoiceoverSoundbank.bnk"), FileMode.Open))
             {
                 byte[] array2 = new byte[stream.Length];
                 stream.Read(array2, 0, array2.Length);
