@@ -12,11 +12,16 @@ using UnityEngine;
 internal static class Host
 {
     public const string Skin = "001_SeiaHuntress", Voiceover = "002_SeiaHuntressVoiceover";
+    private static string game;
 
     // Returns what the game and the plugins logged while booting.
     public static string Boot(Action beforeLoader = null, string config = null, bool riskOfOptions = true, params string[] plugins)
     {
-        string game = Path.Combine(Path.GetTempPath(), "seia-" + Guid.NewGuid().ToString("N"));
+        if (game != null)
+        {
+            Directory.Delete(game, true);
+        }
+        game = Path.Combine(Path.GetTempPath(), "seia-" + Guid.NewGuid().ToString("N"));
         foreach (string plugin in plugins.Length > 0 ? plugins : new[] { Skin, Voiceover })
         {
             string folder = Directory.CreateDirectory(Path.Combine(game, "BepInEx", "plugins", plugin)).FullName;

@@ -106,7 +106,6 @@ namespace BepInEx.Logging
             this.sourceName = sourceName;
         }
 
-        public void LogInfo(object data) => Log("Info", data);
         public void LogWarning(object data) => Log("Warning", data);
         public void LogError(object data) => Log("Error", data);
 

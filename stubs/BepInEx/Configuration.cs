@@ -38,7 +38,7 @@ namespace BepInEx.Configuration
 
         public ConfigEntry<T> Bind<T>(ConfigDefinition configDefinition, T defaultValue, ConfigDescription configDescription = null)
         {
-            var entry = new ConfigEntry<T>(this, configDefinition, defaultValue);
+            var entry = new ConfigEntry<T>(this, configDefinition, defaultValue, configDescription);
             if (stored.TryGetValue((configDefinition.Section, configDefinition.Key), out string text))
             {
                 entry.SetText(text);
@@ -52,7 +52,7 @@ namespace BepInEx.Configuration
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllLines(path, entries.GroupBy(e => e.Definition.Section).SelectMany(section =>
-                new[] { $"[{section.Key}]" }.Concat(section.Select(e => $"{e.Definition.Key} = {e.GetText()}")).Append("")));
+                new[] { $"[{section.Key}]" }.Concat(section.SelectMany(e => e.Lines())).Append("")));
         }
     }
 
@@ -72,13 +72,22 @@ namespace BepInEx.Configuration
     {
         public ConfigDescription(string description)
         {
+            Description = description;
         }
+
+        public string Description { get; }
     }
 
     public abstract class ConfigEntryBase
     {
         public ConfigDefinition Definition { get; protected set; }
+        public ConfigDescription Description { get; protected set; }
         public abstract object BoxedValue { get; set; }
+
+        // The entry in the file, its description above it as a comment.
+        internal string[] Lines() => Description == null
+            ? new[] { $"{Definition.Key} = {GetText()}" }
+            : new[] { "## " + Description.Description, $"{Definition.Key} = {GetText()}" };
         internal abstract string GetText();
         internal abstract void SetText(string text);
     }
@@ -88,10 +97,11 @@ namespace BepInEx.Configuration
         private readonly ConfigFile file;
         private T value;
 
-        internal ConfigEntry(ConfigFile file, ConfigDefinition definition, T defaultValue)
+        internal ConfigEntry(ConfigFile file, ConfigDefinition definition, T defaultValue, ConfigDescription description)
         {
             this.file = file;
             Definition = definition;
+            Description = description;
             value = defaultValue;
         }
 

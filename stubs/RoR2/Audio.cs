@@ -1,7 +1,8 @@
 // Stand-in for the game's sound engine (the Wwise API it calls) and its network sound path. Banks
-// are plain text, one event name a line.
+// are plain text, one event name a line, '#' starting a comment line.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using RoR2.ContentManagement;
 using UnityEngine;
@@ -21,11 +22,11 @@ public static class AkSoundEngine
 
     public static void LoadBank(byte[] bank)
     {
-        foreach (string line in Encoding.UTF8.GetString(bank).Split('\n'))
+        foreach (string line in Encoding.UTF8.GetString(bank).Split('\n').Select(l => l.Trim()))
         {
-            if (line.Trim().Length > 0)
+            if (line.Length > 0 && !line.StartsWith("#"))
             {
-                events[GetIDFromString(line.Trim())] = line.Trim();
+                events[GetIDFromString(line)] = line;
             }
         }
     }

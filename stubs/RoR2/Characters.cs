@@ -97,7 +97,6 @@ namespace RoR2
     public enum ItemTier
     {
         Tier1,
-        Tier2,
         Tier3
     }
 

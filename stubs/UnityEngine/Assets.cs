@@ -1,6 +1,7 @@
 // Stand-in for the engine's assets and their loading: materials, shaders, sprites, meshes with
 // blend shapes, renderers, AssetBundle (the project's placeholder bundles are plain text, one asset
-// a line: "<type> <name> [blend shape names | (child hierarchy)]") and Addressables.
+// a line: "<type> <name> [blend shape names | (child hierarchy)]", '#' starting a comment line) and
+// Addressables.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,7 +74,7 @@ namespace UnityEngine
                 for (string line; (line = reader.ReadLine()) != null;)
                 {
                     string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-                    if (parts.Length < 2)
+                    if (parts.Length < 2 || line.StartsWith("#"))
                     {
                         continue;
                     }

@@ -227,7 +227,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles { set => localRotation = Quaternion.Euler(value); }
         public Transform parent { get => parentTransform; set => SetParent(value); }
         public Transform root => parentTransform ? parentTransform.root : this;
-        public int childCount => children.Count;
 
         public void SetParent(Transform newParent)
         {
