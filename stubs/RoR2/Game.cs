@@ -27,6 +27,7 @@ namespace RoR2
             AkSoundEngine.Reset();
             ModSettingsManager.Reset();
             onSurvivorSkinSelected = null;
+            mannequin = null;
             RoR2Application.onLoad = null;
             ModelSkinController.onSkinApplied = null;
             CharacterBody.onBodyStartGlobal = null;
