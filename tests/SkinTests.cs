@@ -149,7 +149,7 @@ public class SkinTests
             Assert.Equal(Vector3.one * 0.74f, model.Find(Chest + "/upper_arm.r").localScale);
         }
         Assert.Equal(Vector3.zero, run.Find(Chest + "/upper_arm.r").localPosition);
-        Assert.Equal(new Vector3(0.00238f, 0.081f, 0.089f), lobby.Find(Chest + "/upper_arm.r").localPosition);
+        Assert.Equal(new Vector3(0.0238f, 0.081f, 0.089f), lobby.Find(Chest + "/upper_arm.r").localPosition);
         Assert.Equal(Vector3.one, other.Find(Chest + "/upper_arm.r").localScale);
     }
 

@@ -41,7 +41,7 @@ namespace SeiaHuntress
                 new BoneTransformation(
                     bonePath:       "HuntressArmature/ROOT/base/stomach/chest/upper_arm.r",
                     scaleOffset:    Vector3.one * 0.74f,
-                    positionOffset: new Vector3(0.00238f, 0.081f, 0.089f),
+                    positionOffset: new Vector3(0.0238f, 0.081f, 0.089f),
                     contexts:       ~TransformContexts.Model,
                     description:    null
                 ),
