@@ -27,9 +27,9 @@ namespace SeiaHuntressVoiceover.Modules
             // and handed to R2API.
             using (Stream stream = new FileStream(Path.Combine(SoundBankDirectory, "SeiaHuntressVoiceoverSoundbank.bnk"), FileMode.Open))
             {
-                byte[] array2 = new byte[stream.Length];
-                stream.Read(array2, 0, array2.Length);
-                SoundAPI.SoundBanks.Add(array2);
+                byte[] soundBank = new byte[stream.Length];
+                stream.Read(soundBank, 0, soundBank.Length);
+                SoundAPI.SoundBanks.Add(soundBank);
             }
         }
     }
